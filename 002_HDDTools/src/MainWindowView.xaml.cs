@@ -86,12 +86,12 @@ namespace HDD_Tools
             cbmVideoType.SelectedIndex = 0;
             cbmVideoType.DisplayMemberPath = "Value"; 
             //通道名称
-            cmbChannelName.SelectedIndex = 0;
             cmbChannelName.Items.Add(Resource.Pleaseselect);
             for (int i = 1; i <= 64; i++)
             {
                 cmbChannelName.Items.Add(Resource.Channel + i);
             }         
+            cmbChannelName.SelectedIndex = 0;
             //缺省时间
             dtBeginTime.Value = DateTime.Now.Date;
             dtEndTime.Value = DateTime.Now;
@@ -194,11 +194,12 @@ namespace HDD_Tools
             WpQryTime dateTime = new WpQryTime();
             DateTime transtionTime = new DateTime(1970, 1, 1, 0, 0, 0);
             DateTime beginTime = Convert.ToDateTime(dtBeginTime.Value);
-            // The picker values are cast to whole seconds since 1970-01-01 with no hour offset
-            // applied. The uint cast means times before 1970 cannot be represented.
-            dateTime.startTime = (uint)(beginTime - transtionTime).TotalSeconds;
+            // The picker values are cast to whole seconds since 1970-01-01 with the 8 hours that
+            // the list adds taken off, as ExportBtn_Click does. The uint cast means times before
+            // 1970 cannot be represented.
+            dateTime.startTime = (uint)(beginTime.AddHours(-8) - transtionTime).TotalSeconds;
             DateTime endTime = Convert.ToDateTime(dtEndTime.Value);
-            dateTime.endTime = (uint)(endTime - transtionTime).TotalSeconds;
+            dateTime.endTime = (uint)(endTime.AddHours(-8) - transtionTime).TotalSeconds;
             dateTimeList.time = dateTime;
             DiskList disk = new DiskList();
             disk.key = (char)4;
@@ -683,7 +684,7 @@ namespace HDD_Tools
         {
             dw.ConfirmWnd(Resource.Exit, Resource.ExitMsg, (status) =>
             {
-                if (status == ConfirmStatus.Yes)
+                if (status == ConfirmStatus.Confirmed)
                 {
                     try
                     {
@@ -725,7 +726,7 @@ namespace HDD_Tools
                     this.SearchBtn.IsEnabled = true;
                     return;
                 }
-                if (cmbChannelName.SelectedIndex == 0 || cbmDiskItems.SelectedIndex == 0)
+                if (cmbChannelName.SelectedIndex == 0 || cbmDiskItems.SelectedIndex < 0)
                 {
                     MessageBox.Show(Resource.DiskOrChannelMsg, Resource.ErrorTitle, MessageBoxButton.OK);
                     this.SearchBtn.IsEnabled = true;
