@@ -46,13 +46,7 @@ namespace HDD_Tools
                 try
                 {
                     this.Connect();
-                    byte[] head = new byte[8 + reqLen];
-                    BitConverter.GetBytes(command).CopyTo(head, 0);
-                    BitConverter.GetBytes(reqLen).CopyTo(head, 4);
-                    if (reqLen > 0)
-                    {
-                        Array.Copy(req, 0, head, 8, reqLen);
-                    }
+                    byte[] head = Frame(command, req, reqLen);
                     this.stream.Write(head, 0, head.Length);
 
                     byte[] answer = ReadExactly(this.stream, 8);
@@ -73,6 +67,22 @@ namespace HDD_Tools
                     return -1;
                 }
             }
+        }
+
+        /// <summary>
+        /// One message on the wire: a number (the command or the status), the body's length, then
+        /// the body.
+        /// </summary>
+        public static byte[] Frame(int number, byte[] body, int length)
+        {
+            byte[] message = new byte[8 + length];
+            BitConverter.GetBytes(number).CopyTo(message, 0);
+            BitConverter.GetBytes(length).CopyTo(message, 4);
+            if (length > 0)
+            {
+                Array.Copy(body, 0, message, 8, length);
+            }
+            return message;
         }
 
         /// <summary>

@@ -92,10 +92,7 @@ namespace Winfs
                         {
                             status = 1;
                         }
-                        byte[] answer = new byte[8 + reply.Length];
-                        BitConverter.GetBytes(status).CopyTo(answer, 0);
-                        BitConverter.GetBytes(reply.Length).CopyTo(answer, 4);
-                        reply.CopyTo(answer, 8);
+                        byte[] answer = BscpClient.Frame(status, reply, reply.Length);
                         stream.Write(answer, 0, answer.Length);
                     }
                 }
