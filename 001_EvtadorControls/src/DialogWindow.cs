@@ -38,21 +38,17 @@ namespace Evtador.Controls
 
         public void HideLoadingWnd()
         {
-            // This check runs on the calling thread, so a window still queued by a pending
-            // ShowLoadingWnd is not seen and is not closed by this call.
-            if (showLoadingWnd != null)
+            // Always queued, so a window still queued by a pending ShowLoadingWnd is created
+            // first and then closed by this call.
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                // Checked on the dispatcher, where the window is created and the field is set.
+                if (showLoadingWnd != null)
                 {
-                    // Checked again on the dispatcher because the field may have changed between
-                    // queuing and running.
-                    if (showLoadingWnd != null)
-                    {
-                        showLoadingWnd.Close();
-                        showLoadingWnd = null;
-                    }
-                }));
-            }
+                    showLoadingWnd.Close();
+                    showLoadingWnd = null;
+                }
+            }));
         }
 
         public void ShowLoadingWnd(string message)
@@ -70,7 +66,7 @@ namespace Evtador.Controls
                 return;
 
             // Queued before the new window is created; both run in order on the dispatcher, so the
-            // old window is closed first whenever it was already set when this call was made.
+            // old window is closed first, even one whose creation was still queued.
             HideLoadingWnd();
 
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>

@@ -189,7 +189,9 @@ namespace Evtador.Controls
             var lastPosition = new Point(0, 0);
             var rootPopup = new Popup
             {
-                IsOpen = false
+                IsOpen = false,
+                // Offsets are measured from the window the element sits in.
+                Placement = PlacementMode.Relative
             };
             var dragElement = new ContentControl
             {
@@ -204,13 +206,13 @@ namespace Evtador.Controls
                 isDragging = true;
                 lastPosition = e.GetPosition(null);
 
-                // Capture goes to the popup's content so that its up and move handlers get the
-                // mouse while the button stays down.
-                dragElement.CaptureMouse();
-
                 var offset = e.GetPosition(attachedElement);
 
+                rootPopup.PlacementTarget = Window.GetWindow(attachedElement);
                 rootPopup.IsOpen = true;
+                // Capture goes to the popup's content, once it is open, so that its up and move
+                // handlers get the mouse while the button stays down.
+                dragElement.CaptureMouse();
                 // Placing the popup at pointer minus the click offset inside the element lines the
                 // copy up with the original, e.g. pointer 300 with offset 20 puts it at 280.
                 rootPopup.HorizontalOffset = lastPosition.X - offset.X;
@@ -223,8 +225,7 @@ namespace Evtador.Controls
                 dragElement.ReleaseMouseCapture();
 
                 rootPopup.IsOpen = false;
-                // Clearing the transform lets the next drag start from the popup's own offset
-                // instead of the previous drag's end point.
+                // The next press sets the popup's offsets afresh.
                 dragElement.RenderTransform = null;
 
                 if (onDragCompleted != null)
@@ -236,31 +237,16 @@ namespace Evtador.Controls
                 if (!isDragging)
                     return;
 
-                var position = e.GetPosition(null);
+                // Measured against the window, as the press was, since the popup itself moves.
+                var position = e.GetPosition(rootPopup.PlacementTarget);
                 var positionOffsetX = position.X - lastPosition.X;
                 var positionOffsetY = position.Y - lastPosition.Y;
 
                 lastPosition = position;
 
-                var originalTransform = dragElement.RenderTransform;
-                var matrixTransform = new TransformGroup();
-                var translateTransform = new TranslateTransform
-                {
-                    X = positionOffsetX,
-                    Y = positionOffsetY
-                };
-
-                if (originalTransform != null)
-                {
-                    matrixTransform.Children.Add(originalTransform);
-                }
-
-                matrixTransform.Children.Add(translateTransform);
-
-                dragElement.RenderTransform = new MatrixTransform
-                {
-                    Matrix = matrixTransform.Value
-                };
+                // The popup itself follows the pointer, so its content is never clipped.
+                rootPopup.HorizontalOffset += positionOffsetX;
+                rootPopup.VerticalOffset += positionOffsetY;
 
                 if (onMove != null)
                     onMove(s, e);

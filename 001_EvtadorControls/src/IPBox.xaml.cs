@@ -105,11 +105,11 @@ namespace Evtador.Controls
         private void txtboxFirstPart_PreviewKeyUp(object sender, KeyEventArgs e)
         {
             TextBox txtbox = (TextBox)sender;
-            // 3 is the MaxLength set in the XAML. A full part jumps to the next part on any key
-            // release except Left, including the release of the third digit itself.
+            // 3 is the MaxLength set in the XAML. A full part jumps to the next part on the release
+            // of Right or a digit, including the third digit itself.
             if (txtbox.Text.Length == 3)
             {
-                if (e.Key != Key.Left)
+                if (e.Key == Key.Right || IsDigitKey(e.Key))
                 {
                     //给第二个文本框获取焦点，并选中文本
                     this.txtboxSecondPart.Focus();
@@ -138,8 +138,8 @@ namespace Evtador.Controls
             TextBox txtbox = (TextBox)sender;
             if (txtbox.Text.Length == 3)
             {
-                // With a full part, Right and every other key release go forward, and only Left
-                // goes back.
+                // With a full part, Right and a digit's release go forward, and only Left goes
+                // back.
                 if (e.Key == Key.Left)
                 {
                     this.txtboxFirstPart.Focus();
@@ -150,7 +150,7 @@ namespace Evtador.Controls
                     this.txtboxThridPart.Focus();
                     this.txtboxThridPart.SelectAll();
                 }
-                else
+                else if (IsDigitKey(e.Key))
                 {
                     this.txtboxThridPart.Focus();
                     this.txtboxThridPart.SelectAll();
@@ -197,7 +197,7 @@ namespace Evtador.Controls
                     this.txtboxFourthPart.Focus();
                     this.txtboxFourthPart.SelectAll();
                 }
-                else
+                else if (IsDigitKey(e.Key))
                 {
                     this.txtboxFourthPart.Focus();
                     this.txtboxFourthPart.SelectAll();
@@ -242,6 +242,14 @@ namespace Evtador.Controls
                 this.txtboxThridPart.SelectionStart = this.txtboxThridPart.Text.Length;
             }
             return;
+        }
+
+        /// <summary>
+        /// Only a digit typed into a full part moves on; Tab, Shift, Home and the like do not.
+        /// </summary>
+        private static bool IsDigitKey(Key key)
+        {
+            return (key >= Key.D0 && key <= Key.D9) || (key >= Key.NumPad0 && key <= Key.NumPad9);
         }
         #endregion
 

@@ -70,14 +70,14 @@ namespace Evtador.Controls
         #endregion
 
         /// <summary>
-        /// An empty value is always stored and notified, even if unchanged. Text that doesn't parse
+        /// A null or empty value is always stored as empty and notified, even if unchanged. Text that doesn't parse
         /// as a short, or that equals the current value, is dropped without notification.
         /// </summary>
         private void CheckPropertyValue(ref string property, string value, string propertyName)
         {
             short temp;
 
-            string pro = value.Trim();
+            string pro = (value ?? "").Trim();
             //修改范围---0~255
             if (pro == "" || pro == string.Empty)
             {

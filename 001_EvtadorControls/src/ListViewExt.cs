@@ -21,7 +21,7 @@ namespace Evtador.Controls
 		private static void OnHeaderMinWidthPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
 			// The handler is hooked only when the property is set on a GridViewHeaderRowPresenter;
-			// the property's value is never read.
+			// the handler reads the value from that presenter.
 			GridViewHeaderRowPresenter gridViewHeaderRowPresenter = sender as GridViewHeaderRowPresenter;
 			if (gridViewHeaderRowPresenter != null)
 			{
@@ -57,10 +57,10 @@ namespace Evtador.Controls
 				{
 					point = (Point)thumb.Tag;
 				}
-				// At 50 pixels wide or less, moving left or staying put is blocked; moving right
-				// is still allowed. For example, at width 48, a move from X=40 to X=38 is
-				// swallowed.
-				if (frameworkElement.ActualWidth <= 50.0 && position.X <= point.X)
+				// At HeaderMinWidth pixels wide or less, moving left or staying put is blocked;
+				// moving right is still allowed. For example, with 50, at width 48, a move from
+				// X=40 to X=38 is swallowed.
+				if (frameworkElement.ActualWidth <= GetHeaderMinWidth((DependencyObject)sender) && position.X <= point.X)
 				{
 					e.Handled = true;
 					return;

@@ -202,14 +202,17 @@ namespace Evtador.Controls
 
         void btnNormal_Unchecked(object sender, RoutedEventArgs e)
         {
-            // The resize grip is hidden while maximized and shown again on restore.
-            windowResizeGrip.Visibility = Visibility.Visible;
+            // The resize grip, where the template has one, is hidden while maximized and shown
+            // again on restore.
+            if (windowResizeGrip != null)
+                windowResizeGrip.Visibility = Visibility.Visible;
             WindowState = System.Windows.WindowState.Normal;
         }
 
         void btnNormal_Checked(object sender, RoutedEventArgs e)
         {
-            windowResizeGrip.Visibility = Visibility.Collapsed;
+            if (windowResizeGrip != null)
+                windowResizeGrip.Visibility = Visibility.Collapsed;
             WindowState = System.Windows.WindowState.Maximized;
         }
 

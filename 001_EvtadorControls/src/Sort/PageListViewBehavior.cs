@@ -92,7 +92,7 @@ namespace Evtador.Controls.Sort
         /// </summary>
         internal static void SetSortInfo(DependencyObject obj, SortInfo value)
         {
-            obj.SetValue(SortInfoProperty.DependencyProperty, value);
+            obj.SetValue(SortInfoProperty, value);
         }
 
         /// <summary>
