@@ -339,6 +339,7 @@ namespace HDD_Tools
             catch (Exception e)
             {
                 MessageBox.Show(Resource.SearchFail, Resource.ErrorTitle, MessageBoxButton.OK);
+                this.SearchBtn.IsEnabled = true;
             }
             finally
             {
@@ -741,6 +742,8 @@ namespace HDD_Tools
             catch (Exception ex)
             {
                 this.log.Error("SearchBtn_Click异常():" + ex.Message);
+                MessageBox.Show(Resource.SearchFail, Resource.ErrorTitle, MessageBoxButton.OK);
+                this.SearchBtn.IsEnabled = true;
             }
         }
 
@@ -880,8 +883,8 @@ namespace HDD_Tools
         private void PauseExportBtn_Click(object sender, RoutedEventArgs e)
         {
             // The flag is set first so the loops in ExportVideo and GetStreamInfo can stop by
-            // themselves. The one-second wait gives them time before the thread is aborted and the
-            // client disposed.
+            // themselves. The one-second wait gives them time before the thread is aborted. The
+            // client is disposed here only when no export thread uses it.
             this.isPause = true;
             Thread.Sleep(1 * 1000);
             SearchBtn.IsEnabled = exportLV.IsEnabled = ExportBtn.IsEnabled = viewModel.IsVisiblity = true;
@@ -890,7 +893,7 @@ namespace HDD_Tools
                 thread.Abort();
                 thread = null;
             }
-            if (bc != null)
+            else if (bc != null)
             {
                 bc.Dispose();
                 bc = null;
@@ -943,10 +946,10 @@ namespace HDD_Tools
                     byte[] req = new byte[nSize];
                     BscpClient.StructToBytes(reqStreamOpen, req, 0);
                     num = bc.ExecuteCommand(513, req, req.Length, ref resp, ref respLen);                
-                    // An open counts as failed only when the status is non-zero and no response
-                    // came back. The item is marked failed, the client is reset, and the queue
-                    // moves on.
-                    if (num != 0 && respLen <= 0)
+                    // An open counts as failed when the status is non-zero or no response came
+                    // back. The item is marked failed, the client is reset, and the queue moves
+                    // on.
+                    if (num != 0 || respLen <= 0)
                     {
                         viewModel.ExportList[expordID].State = Resource.ExportFail;
                         log.Error("打开数据流读取失败,num=" + num);
@@ -965,13 +968,11 @@ namespace HDD_Tools
                 }
                 catch (Exception e)
                 {
-                    // After a failure on a later item, that item is marked failed and the queue
-                    // continues. A failure on the first index leaves expordID at 0 and lets the
-                    // loop step on.
+                    // The failed item is marked failed and the queue continues.
+                    viewModel.ExportList[expordID].State = Resource.ExportFail;
+                    this.log.Error("ExportVideo()方法异常:" + e.Message);
                     if (expordID > 0)
                     {
-                        viewModel.ExportList[expordID].State = Resource.ExportFail;
-                        this.log.Error("ExportVideo()方法异常:" + e.Message);
                         continue;
                     }
                     else { 
@@ -1060,13 +1061,13 @@ namespace HDD_Tools
             byte[] req = new byte[nSize];
             BscpClient.StructToBytes(reqStreamRead, req, 0);             
             FileStream write = new FileStream(tempPath, FileMode.OpenOrCreate);
-            // The header goes in before any stream data, so the file begins with it even if the
-            // first read fails.
-            byte[] clipHeader = this.GetClipHeader();
-            write.Write(clipHeader, 0, clipHeader.Length);
-            item.State = Resource.Exporting;
             try
             {
+                // The header goes in before any stream data, so the file begins with it even if
+                // the first read fails.
+                byte[] clipHeader = this.GetClipHeader();
+                write.Write(clipHeader, 0, clipHeader.Length);
+                item.State = Resource.Exporting;
                 while (true)
                 {
                     num = bc.ExecuteCommand(514, req, req.Length, ref resp, ref respLen);
@@ -1097,6 +1098,9 @@ namespace HDD_Tools
                     {
                         continue;
                     }
+                    // A failed read ends the item as failed.
+                    item.State = Resource.ExportFail;
+                    log.Error("数据流读取失败,num=" + num);
                     break;
                 }
             }
@@ -1229,9 +1233,9 @@ namespace HDD_Tools
                                 }
                             }
                         }
-                        // count stays 0 when no fixed, not-ready drive remains. That includes a
-                        // non-volume removal, which also leaves count at 0 and leads to shutdown.
-                        if (count == 0)
+                        // A volume removal that leaves no fixed, not-ready drive means the
+                        // recorder disk is gone; other removals are ignored.
+                        if (iType1 == 0x2 && count == 0)
                         {
                             MessageBox.Show("设备拔出,退出程序");
                             try
