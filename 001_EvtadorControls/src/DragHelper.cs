@@ -225,8 +225,6 @@ namespace Evtador.Controls
                 dragElement.ReleaseMouseCapture();
 
                 rootPopup.IsOpen = false;
-                // The next press sets the popup's offsets afresh.
-                dragElement.RenderTransform = null;
 
                 if (onDragCompleted != null)
                     onDragCompleted(s, e);

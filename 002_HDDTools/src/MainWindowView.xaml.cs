@@ -971,13 +971,6 @@ namespace HDD_Tools
                     // The failed item is marked failed and the queue continues.
                     viewModel.ExportList[expordID].State = Resource.ExportFail;
                     this.log.Error("ExportVideo()方法异常:" + e.Message);
-                    if (expordID > 0)
-                    {
-                        continue;
-                    }
-                    else { 
-                        expordID = 0;
-                    }
                 }
             }
             // Cleared before the UI is re-enabled, so a following Start creates a new thread.
