@@ -36,7 +36,7 @@ namespace HDD_Tools
 
         private bool isWindowClose = true;
 
-        private int expordID = 0;
+        private int exportIndex = 0;
 
         private int queryId = -1;
 
@@ -206,8 +206,8 @@ namespace HDD_Tools
             disk.disk = 0;
             TypeList type = new TypeList();
             type.key = (char)3;
-            var index = (KeyValuePair<int, string>)cbmVideoType.SelectedItem;
-            switch (index.Key)
+            var videoType = (KeyValuePair<int, string>)cbmVideoType.SelectedItem;
+            switch (videoType.Key)
             {
                 case 1: type.type = 1; break;
                 case 2: type.type = 2; break;
@@ -220,15 +220,14 @@ namespace HDD_Tools
                 case 11: type.type = 11; break;
                 default: type.type = 0; break;
             }
-            var pair = (KeyValuePair<int, string>)cbmVideoType.SelectedItem;
             // Card-number (5) and intelligent-event (11) searches carry a fifth condition block,
             // so condCount is 5. All other types send four conditions.
-            if (pair.Key == 5)
+            if (videoType.Key == 5)
             {
                 CardList cardNum = GetCardNum();
                 reqs = new WpQryCardReq() { condCount = (char)5, channel = channel, time = dateTimeList, disk = disk, type = type, cardNo = cardNum };
             }
-            else if (pair.Key == 11)
+            else if (videoType.Key == 11)
             {
                 IAList iaList = GetIAList();
                 reqs = new WpQryIAReq() { condCount = (char)5, channel = channel, time = dateTimeList, disk = disk, type = type, iaList = iaList };
@@ -318,7 +317,7 @@ namespace HDD_Tools
                         //开启线程获取检索结果
                         Thread thread = new Thread((p) =>
                         {                          
-                            this.GetSearchFecth(resp);
+                            this.GetSearchFetch(resp);
                             this.SearchClose();
                         });
                         thread.Start();
@@ -392,7 +391,7 @@ namespace HDD_Tools
         /// 分批次获取检索数据
         /// </summary>
         /// <param name="resp"></param>
-        private void GetSearchFecth(byte[] resp)
+        private void GetSearchFetch(byte[] resp)
         {           
             byte[] tempReq=null;
             WpQryRes res = (WpQryRes)BscpClient.BytesToStruct(resp, 0, typeof(WpQryRes));       
@@ -437,7 +436,7 @@ namespace HDD_Tools
                                     LocalInfo info = new LocalInfo();                              
                                     evt.ID = fetchRes.rowList[j].id;
                                     evt.FileNo = fetchRes.rowList[j].id;
-                                    evt.Channel = Resource.Channel + (int)fetchRes.rowList[j].channel;
+                                    evt.Channel = Resource.Channel + fetchRes.rowList[j].channel;
                                     evt.Resolution = this.FormatResolution(fetchRes.rowList[j].profile);
                                     evt.Type = this.FormatVideoType(fetchRes.rowList[j].type);
                                     TimeSpan ts = new TimeSpan(0, 0, (int)fetchRes.rowList[j].time);
@@ -659,7 +658,7 @@ namespace HDD_Tools
             if (i == 1)
                 return ((int)(tempBytes * 100) / 100).ToString() + " " + units[i];
             else
-                return ((double)(tempBytes * 100) / 100).ToString("0.00") + " " + units[i];
+                return (tempBytes * 100 / 100).ToString("0.00") + " " + units[i];
         }
 
         /// <summary>
@@ -669,12 +668,11 @@ namespace HDD_Tools
         /// <returns></returns>
         public static string FormatTimeCN(ushort duration)
         {
-            // The integer division is done on ushort values before conversion, so each part is
-            // already whole. For example, 3725 gives "1:02:05"; the maximum, 65535, gives
-            // "18:12:15".
-            double h = Math.Truncate(Convert.ToDouble(duration / 3600));
-            double m = Math.Truncate(Convert.ToDouble((duration % 3600) / 60));
-            double s = Math.Truncate(Convert.ToDouble((duration % 3600) % 60));
+            // Integer division gives whole parts. For example, 3725 gives "1:02:05"; the maximum,
+            // 65535, gives "18:12:15".
+            int h = duration / 3600;
+            int m = (duration % 3600) / 60;
+            int s = (duration % 3600) % 60;
             return string.Format("{0}:{1:00}:{2:00}", h, m, s);
         }
 
@@ -914,12 +912,12 @@ namespace HDD_Tools
                     temp.State = Resource.Wait;
                 }
             }
-            expordID = 0;
+            exportIndex = 0;
             // isPause is checked on each item, so a pause stops the queue after the item in
             // progress. Unchecked items, including ones already exported, are skipped.
-            for (; expordID < viewModel.ExportList.Count && !this.isPause; expordID++)
+            for (; exportIndex < viewModel.ExportList.Count && !this.isPause; exportIndex++)
             {
-                if (!viewModel.ExportList[expordID].IsSelected)
+                if (!viewModel.ExportList[exportIndex].IsSelected)
                 { continue; }
                 // The client may have been disposed after a failed item or by a pause, so it is
                 // recreated before each stream is opened.
@@ -931,17 +929,17 @@ namespace HDD_Tools
                 try
                 {
                     WpStreamOpenReq reqStreamOpen = new WpStreamOpenReq();
-                    reqStreamOpen.chNo = viewModel.ExportList[expordID].Info.ChannelNo;
-                    reqStreamOpen.evtRound = viewModel.ExportList[expordID].Info.EvenRound;
-                    reqStreamOpen.recBlkNo = (uint)viewModel.ExportList[expordID].Info.RecordBlockNo;
-                    reqStreamOpen.recBlkOffset = (uint)viewModel.ExportList[expordID].Info.RecordBlockOffset;
-                    DateTime dateTimeNow = viewModel.ExportList[expordID].BeginTime;
+                    reqStreamOpen.chNo = viewModel.ExportList[exportIndex].Info.ChannelNo;
+                    reqStreamOpen.evtRound = viewModel.ExportList[exportIndex].Info.EvenRound;
+                    reqStreamOpen.recBlkNo = viewModel.ExportList[exportIndex].Info.RecordBlockNo;
+                    reqStreamOpen.recBlkOffset = viewModel.ExportList[exportIndex].Info.RecordBlockOffset;
+                    DateTime beginTime = viewModel.ExportList[exportIndex].BeginTime;
                     // sTime/eTime are seconds since 1970 on the disk clock. eTime = sTime +
                     // Period; for example, a start of 1000000 and a period of 300 give an eTime of
                     // 1000300.
-                    reqStreamOpen.sTime = (uint)(dateTimeNow - beginAt).TotalSeconds;
-                    reqStreamOpen.eTime = (uint)((dateTimeNow - beginAt).TotalSeconds + viewModel.ExportList[expordID].Info.Period);
-                    reqStreamOpen.logicPartNo = viewModel.ExportList[expordID].Info.LogicPartNo;                  
+                    reqStreamOpen.sTime = (uint)(beginTime - beginAt).TotalSeconds;
+                    reqStreamOpen.eTime = (uint)((beginTime - beginAt).TotalSeconds + viewModel.ExportList[exportIndex].Info.Period);
+                    reqStreamOpen.logicPartNo = viewModel.ExportList[exportIndex].Info.LogicPartNo;                  
                     int nSize = Marshal.SizeOf(reqStreamOpen);
                     byte[] req = new byte[nSize];
                     BscpClient.StructToBytes(reqStreamOpen, req, 0);
@@ -951,7 +949,7 @@ namespace HDD_Tools
                     // on.
                     if (num != 0 || respLen <= 0)
                     {
-                        viewModel.ExportList[expordID].State = Resource.ExportFail;
+                        viewModel.ExportList[exportIndex].State = Resource.ExportFail;
                         log.Error("打开数据流读取失败,num=" + num);
                         bc.Dispose();
                         bc = null;
@@ -959,7 +957,7 @@ namespace HDD_Tools
                     }
                     WpStreamOpenRes streamOpenRes = (WpStreamOpenRes)BscpClient.BytesToStruct(resp, 0, typeof(WpStreamOpenRes));
                     log.Error("读取数据库句柄，openId="+streamOpenRes.openId);
-                    this.GetStreamInfo(streamOpenRes.openId, viewModel.ExportList[expordID]);                                       
+                    this.GetStreamInfo(streamOpenRes.openId, viewModel.ExportList[exportIndex]);                                       
                 }
                 catch (ThreadAbortException){
                     // PauseExportBtn_Click aborts this thread. ResetAbort cancels the abort so the
@@ -969,7 +967,7 @@ namespace HDD_Tools
                 catch (Exception e)
                 {
                     // The failed item is marked failed and the queue continues.
-                    viewModel.ExportList[expordID].State = Resource.ExportFail;
+                    viewModel.ExportList[exportIndex].State = Resource.ExportFail;
                     this.log.Error("ExportVideo()方法异常:" + e.Message);
                 }
             }
@@ -1042,8 +1040,8 @@ namespace HDD_Tools
             // The file name re-adds the 8 hours so it matches the time shown in the search list.
             // The hour, minute, second and millisecond suffix keeps repeated exports of one clip
             // from overwriting each other.
-            string dirPath = item.Channel + "_" + item.BeginTime.AddHours(8).ToString("yyyyMMddHHmmss") + "_" + nowTime + ".evtador";
-            tempPath = tempPath + "\\" + dirPath;
+            string fileName = item.Channel + "_" + item.BeginTime.AddHours(8).ToString("yyyyMMddHHmmss") + "_" + nowTime + ".evtador";
+            tempPath = tempPath + "\\" + fileName;
             log.Error("导出文件保存路径为:" + tempPath);
             WpStreamReadReq reqStreamRead = new WpStreamReadReq();
             reqStreamRead.openId = openID;
@@ -1188,8 +1186,8 @@ namespace HDD_Tools
                     case 0x8000://DBT_DEVICEARRIVAL
                         // Offset 4 of the broadcast header is the device type; only volume
                         // notifications (type 2) are handled.
-                        int iType = Marshal.ReadInt32(lParam, 4);
-                        if (iType == 0x2)// DBT_DEVTYP_VOLUME 
+                        int arrivedDeviceType = Marshal.ReadInt32(lParam, 4);
+                        if (arrivedDeviceType == 0x2)// DBT_DEVTYP_VOLUME 
                         {
                             DriveInfo[] drives = DriveInfo.GetDrives();
                             foreach (DriveInfo drive in drives)
@@ -1212,9 +1210,9 @@ namespace HDD_Tools
                         }
                         break;
                     case 0x8004://DBT_DEVICEREMOVECOMPLETE
-                        int iType1 = Marshal.ReadInt32(lParam, 4);
+                        int removedDeviceType = Marshal.ReadInt32(lParam, 4);
                         int count = 0;
-                        if (iType1 == 0x2)// DBT_DEVTYP_VOLUME    
+                        if (removedDeviceType == 0x2)// DBT_DEVTYP_VOLUME    
                         {
                             DriveInfo[] drives = DriveInfo.GetDrives();
                             foreach (DriveInfo drive in drives)
@@ -1228,7 +1226,7 @@ namespace HDD_Tools
                         }
                         // A volume removal that leaves no fixed, not-ready drive means the
                         // recorder disk is gone; other removals are ignored.
-                        if (iType1 == 0x2 && count == 0)
+                        if (removedDeviceType == 0x2 && count == 0)
                         {
                             MessageBox.Show("设备拔出,退出程序");
                             try
