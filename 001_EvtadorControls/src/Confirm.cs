@@ -1,11 +1,9 @@
-using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Markup;
 namespace Evtador.Controls
 {
-	public partial class Confirm : UserControl, IConfirm, IComponentConnector
+	public partial class Confirm : UserControl, IConfirm
 	{
 		/// <summary>
 		/// Both properties are write-only, matching IConfirm.

@@ -108,8 +108,8 @@ namespace Evtador.Controls
             {
                 // Header is the drag handle and Root is what moves. Dragging only starts if Root's
                 // visual parent is a Canvas with a Panel within three levels above it.
-                IDragger dager = new WindowDragger(Header, Root);
-                dager.BindMove();
+                IDragger dragger = new WindowDragger(Header, Root);
+                dragger.BindMove();
             }
             // The part is looked up as ButtonBase, so any button-derived element works as the
             // close button.

@@ -1,4 +1,3 @@
-using Evtador.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;

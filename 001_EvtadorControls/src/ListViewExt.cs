@@ -49,18 +49,18 @@ namespace Evtador.Controls
 			{
 				Thumb thumb = (Thumb)e.OriginalSource;
 				// The thumb's parent is the column header whose width is checked.
-				FrameworkElement frameworkElement = (FrameworkElement)thumb.Parent;
-				Point position = e.GetPosition(frameworkElement);
-				Point point = default(Point);
+				FrameworkElement header = (FrameworkElement)thumb.Parent;
+				Point position = e.GetPosition(header);
+				Point lastPosition = default(Point);
 				// Tag holds the last pointer position; on the first move it is (0,0).
 				if (thumb.Tag != null)
 				{
-					point = (Point)thumb.Tag;
+					lastPosition = (Point)thumb.Tag;
 				}
 				// At HeaderMinWidth pixels wide or less, moving left or staying put is blocked;
 				// moving right is still allowed. For example, with 50, at width 48, a move from
 				// X=40 to X=38 is swallowed.
-				if (frameworkElement.ActualWidth <= GetHeaderMinWidth((DependencyObject)sender) && position.X <= point.X)
+				if (header.ActualWidth <= GetHeaderMinWidth((DependencyObject)sender) && position.X <= lastPosition.X)
 				{
 					e.Handled = true;
 					return;

@@ -27,12 +27,12 @@ namespace Evtador.Controls
 		{
 			// Every instance gets its own window, so a pop-up can be shown only once; after Closed
 			// the window reference is dropped.
-			this.containerWindow = Activator.CreateInstance<TWindow>();
+			this.containerWindow = new TWindow();
 			this.containerWindow.Closing += new System.ComponentModel.CancelEventHandler(this.containerWindow_Closing);
 			this.containerWindow.Closed += new EventHandler(this.ContainerWindow_Closed);
 			// Owner is taken from the main window at construction time, so the main window must
 			// already exist when a pop-up is created.
-			this.containerWindow.Owner = (Application.Current.MainWindow as Window);
+			this.containerWindow.Owner = Application.Current.MainWindow;
 			this.containerWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 			// The window sizes itself to the hosted view, so the view decides the pop-up's
 			// dimensions.
@@ -94,7 +94,7 @@ namespace Evtador.Controls
 				// A null title is ignored, so the previous title stays.
 				if (this.containerWindow != null && value != null)
 				{
-					this.containerWindow.Title = value.ToString();
+					this.containerWindow.Title = value;
 				}
 			}
 		}
@@ -136,14 +136,11 @@ namespace Evtador.Controls
 		{
 			get
 			{
-				WindowStartupLocation result;
 				if (this.containerWindow != null)
 				{
-					result = this.containerWindow.WindowStartupLocation;
-					return result;
+					return this.containerWindow.WindowStartupLocation;
 				}
-				result = WindowStartupLocation.CenterScreen;
-				return result;
+				return WindowStartupLocation.CenterScreen;
 			}
 			set
 			{
@@ -157,15 +154,12 @@ namespace Evtador.Controls
 		{
 			get
 			{
-				Window result;
 				if (this.containerWindow != null)
 				{
-					result = this.containerWindow.Owner;
-					return result;
+					return this.containerWindow.Owner;
 				}
 				// After close, this falls back to the main window rather than returning null.
-				result = (Application.Current.MainWindow as Window);
-				return result;
+				return Application.Current.MainWindow;
 			}
 			set
 			{
@@ -179,14 +173,11 @@ namespace Evtador.Controls
 		{
 			get
 			{
-				double result;
 				if (this.containerWindow != null)
 				{
-					result = this.containerWindow.Top;
-					return result;
+					return this.containerWindow.Top;
 				}
-				result = 0.0;
-				return result;
+				return 0.0;
 			}
 			set
 			{
@@ -200,14 +191,11 @@ namespace Evtador.Controls
 		{
 			get
 			{
-				double result;
 				if (this.containerWindow != null)
 				{
-					result = this.containerWindow.Left;
-					return result;
+					return this.containerWindow.Left;
 				}
-				result = 0.0;
-				return result;
+				return 0.0;
 			}
 			set
 			{

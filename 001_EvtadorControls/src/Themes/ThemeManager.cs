@@ -75,18 +75,18 @@ namespace Evtador.Controls.Themes
 			}
 			// Themes that are not ResourceDictionary instances change the property but leave the
 			// resources untouched.
-			ResourceDictionary resourceDictionary = oldValue as ResourceDictionary;
-			ResourceDictionary resourceDictionary2 = newValue as ResourceDictionary;
-			if (resourceDictionary != null)
+			ResourceDictionary oldDictionary = oldValue as ResourceDictionary;
+			ResourceDictionary newDictionary = newValue as ResourceDictionary;
+			if (oldDictionary != null)
 			{
-				ThemeManager.RemoveResource(resourceDictionary);
+				ThemeManager.RemoveResource(oldDictionary);
 			}
-			if (resourceDictionary2 != null)
+			if (newDictionary != null)
 			{
 				Collection<ResourceDictionary> mergedDictionaries = Application.Current.Resources.MergedDictionaries;
 				// The new theme goes in at the front without removing an existing copy first,
 				// unlike AddResource.
-				mergedDictionaries.Insert(0, resourceDictionary2);
+				mergedDictionaries.Insert(0, newDictionary);
 			}
 		}
 	}
